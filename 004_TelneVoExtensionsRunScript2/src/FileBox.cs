@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using TelneVo.Data;
 using TelneVo.Library;
 using TelneVo.Library.GUI;
+using TelneVo.User;
 
 namespace TelneVo.Extensions.RunScript2
 {

@@ -486,11 +486,11 @@ namespace TelneVo.Extensions.RunScript2
 			try
 			{
 				this.writeStdOut("Imported Modules:\r\n");
-				string listModules = "print ', '.join(sys.modules.keys())";
+				string listModules = "print(', '.join(sys.modules.keys()))";
 				this.m_ScriptEngine.Execute(listModules, TelneVo.Scripting.ScriptEngine.SourceCodeKind.File);
 
 				this.writeStdOut("Built-in Modules:\r\n");
-				string listBuiltinModule = "print ', '.join(sys.builtin_module_names)";
+				string listBuiltinModule = "print(', '.join(sys.builtin_module_names))";
 				this.m_ScriptEngine.Execute(listBuiltinModule, TelneVo.Scripting.ScriptEngine.SourceCodeKind.File);
 			}
 			catch

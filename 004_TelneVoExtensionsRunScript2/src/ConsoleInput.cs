@@ -14,9 +14,9 @@ namespace TelneVo.Extensions.RunScript2
 	public class ConsoleInput : ExtUserControlBase
 	{
 		private readonly System.Windows.Forms.TextBox m_TextBox = new System.Windows.Forms.TextBox();
-		private readonly RadioButton m_RadioButtonExpression = new RadioButton { Text = "Expression", Checked = true, AutoSize = true };
-		private readonly RadioButton m_RadioButtonStatements = new RadioButton { Text = "Statements", AutoSize = true };
-		private readonly CheckBox m_CheckBoxEcho = new CheckBox { Text = "Echo", Checked = true, AutoSize = true };
+		private readonly RadioButton m_RadioButtonExpression = new LookAndFeel.ADIRadioButton { Text = "Expression", Checked = true, AutoSize = true };
+		private readonly RadioButton m_RadioButtonStatements = new LookAndFeel.ADIRadioButton { Text = "Statements", AutoSize = true };
+		private readonly CheckBox m_CheckBoxEcho = new LookAndFeel.ADICheckBox { Text = "Echo", Checked = true, AutoSize = true };
 
 		public event EventHandler InputEngaged = null;
 		public event EventHandler InputSearchBackward = null;

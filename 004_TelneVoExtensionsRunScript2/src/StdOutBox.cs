@@ -18,7 +18,6 @@ namespace TelneVo.Extensions.RunScript2
 			this.m_TextBox.ReadOnly = true;
 			this.m_TextBox.BackColor = Color.White;
 			this.m_TextBox.Font = new Font("Courier New", 9F);
-			this.m_TextBox.WordWrap = false;
 			this.Controls.Add(this.m_TextBox);
 		}
 

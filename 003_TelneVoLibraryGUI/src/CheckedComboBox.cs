@@ -50,11 +50,14 @@ namespace TelneVo.Library.GUI
         {
             if (m_DropDown.Visible) { return; }
 
-            var rowHeight = Math.Max(PreferredHeight, m_DropDown.Font.Height + 8);
+            // One check box row each, up to MaxDropDownItems, and the panel's padding.
             var rows = Math.Max(1, Math.Min(m_DropDown.Items.Count(), MaxDropDownItems));
+            var clientSize = new Size(Width, rows * (m_DropDown.Font.Height + 5) + 6);
             m_DropDown.Location = PointToScreen(new Point(0, Height));
-            m_DropDown.ClientSize = new Size(Width, rows * rowHeight + 6);
             m_DropDown.Show(FindForm());
+            m_DropDown.ClientSize = clientSize;
+            // Mono draws a tool window's caption inside the size it computed: grow by what is missing.
+            m_DropDown.Height += clientSize.Height - m_DropDown.ClientSize.Height;
             m_DropDown.Activate();
         }
 

@@ -95,6 +95,7 @@ namespace TelneVo.Data
 			m_TransferPhys.Add(BusType.I2C, new I2CTransfer());
             m_TransferPhys.Add(BusType.SPI, new SPITransfer());
             m_TransferPhys.Add(BusType.DWI, new DWITransfer());
+            m_TransferPhys.Add(BusType.SWIRE, new SWireTransfer());
         }
 
 		/// <summary>

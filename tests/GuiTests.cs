@@ -263,8 +263,12 @@ namespace TelneVo.Tests
         {
             var pages = new[] { new TelneVo.Library.GUI.TabPage(), new TelneVo.Library.GUI.TabPage() };
             var tabs = new TelneVo.Library.GUI.TabControl();
-            tabs.TabPages.AddRange(pages);
+            tabs.TabPages.AddRange(new[] { pages[1], pages[0] });
             add(tabs);
+            // Swapped in place, as RunScript2 moves its first editor tab before the console tab.
+            tabs.TabPages[0] = pages[0];
+            tabs.TabPages[1] = pages[1];
+            Assert.Equal(pages, tabs.TabPages.Cast<System.Windows.Forms.TabPage>());
             int first = 0, second = 0;
             pages[0].Selected += (_s, _e) => first++;
             pages[1].Selected += (_s, _e) => second++;

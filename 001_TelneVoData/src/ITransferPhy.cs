@@ -97,10 +97,7 @@ namespace TelneVo.Data
 
         private static void update(IEnumerable<Register> registers, IEnumerable<int> values, Action<Register, int> updater)
         {
-            foreach (var pair in registers.Zip(values, (_register, _value) => new RegisterValuePair<int>(_register, _value)))
-            {
-                updater(pair.Register, pair.Value);
-            }
+            registers.Zip(values, (_register, _value) => new RegisterValuePair<int>(_register, _value)).ForEach(_pair => updater(_pair.Register, _pair.Value));
         }
 
         /// <summary>

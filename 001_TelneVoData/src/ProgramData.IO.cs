@@ -87,11 +87,7 @@ namespace TelneVo.Data
 
             internal byte[] ValueToBytes(int value) => ValueToBytes(value, RegisterDataByteLength);
 
-            internal byte[] ValueToBytes(int value, int length)
-            {
-                var bytes = Enumerable.Range(0, length).Select(_index => (byte)(value >> (_index * 8)));
-                return (IsLittleEndian ? bytes : bytes.Reverse()).ToArray();
-            }
+            internal byte[] ValueToBytes(int value, int length) => value.ToShortestBytes(IsLittleEndian).Resize(length, IsLittleEndian).ToArray();
 
             internal int BytesToValue(IEnumerable<byte> bytes)
             {

@@ -42,10 +42,20 @@ namespace TelneVo.Extensions.RunScript2
 			this.m_TextBox.Font = new System.Drawing.Font("Courier New", 10F);
 			this.m_TextBox.KeyDown += this.TextBox_KeyDown;
 			FlowLayoutPanel options = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-			options.Controls.AddRange(new Control[] { new Label { Text = ">>>", AutoSize = true }, this.m_RadioButtonExpression, this.m_RadioButtonStatements, this.m_CheckBoxEcho });
+			options.Controls.AddRange(new Control[] { this.m_RadioButtonExpression, this.m_RadioButtonStatements, this.m_CheckBoxEcho });
 			this.Controls.Add(options);
 			this.Controls.Add(this.m_TextBox);
-			this.ActiveControl = this.m_TextBox;
+		}
+
+		/// <summary>
+		/// The input line takes the focus whenever the console shows. (Under Mono a TabPage is not
+		/// yet visible when its Selected event asks for the focus.)
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (this.Visible)
+				this.m_TextBox.Focus();
 		}
 
 		private void TextBox_KeyDown(object sender, KeyEventArgs e)

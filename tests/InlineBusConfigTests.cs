@@ -33,6 +33,8 @@ namespace TelneVo.Tests
         [InlineData("({_let({0}*{1},_lsh(1,3),_rsh(32,2))})", "64")]
         [InlineData("({_printf(\"x={0}\",_mod(17,5))})", "x=2")]
         [InlineData("({_round(_pow(2,0.5),3)})", "1.414")]
+        [InlineData("({_round(_pow(2,0.5))})", "1")]
+        [InlineData("({_round(2.5)})", "3")]
         [InlineData("({_value(half,_lsh(0x3C,8))})", "1")]
         // The unpicked branch is never translated, so its unknown function does no harm.
         [InlineData("({_if(_let(2>1),_pow(2,10),({_nope(1)}))})", "1024")]

@@ -135,7 +135,7 @@ namespace TelneVo.Tests
 
         /// <summary>
         /// FAKECLEAR "Y" in a group that cannot burst: the register is read in a burst with the one
-        /// before it, whose progress reaches 100 before the group goes on.
+        /// before it, and progress never goes down.
         /// </summary>
         [Theory, MemberData(nameof(Buses))]
         public void FakeClear_ReadWithItsNeighbour(BusType bus)
@@ -152,16 +152,17 @@ namespace TelneVo.Tests
 
             Assert.Equal(new[] { value(fake[0]) & 0xFF, value(formatted[0]) }, values);
             Assert.Equal(0, neighbour[0].IntValue);
-            Assert.True(progress.IndexOf(100) < progress.IndexOf(50), string.Join(",", progress));
+            Assert.Equal(progress.OrderBy(_p => _p), progress);
         }
 
         /// <summary>
-        /// Returning false stops after the first chunk (burst) or the first register; 100 comes last.
+        /// Returning false stops after the first chunk (burst) or the first register, and no later
+        /// slave is transferred; 100 comes last.
         /// </summary>
         [Theory, MemberData(nameof(BusesAndFlag))]
         public void Progress_FalseStops(BusType bus, bool burst)
         {
-            var regs = registers(slave(bus, burst), new[] { 0, 1, 0x50 });
+            var regs = registers(slave(bus, burst), new[] { 0, 1, 0x50 }).Concat(registers(slave(bus, burst), new[] { 0 })).ToArray();
             var progress = new List<int>();
             WriteRegisters(regs, null, _p => { progress.Add(_p); return false; });
 

@@ -83,8 +83,10 @@ namespace TelneVo.Data
 
 				BurstRegisterIO_PerBus(loopSlaveNodes, toRegister, toTarget, doBurstIO, pcb);
 				iCompleted += iLoopSlaveCount;
-				// The return value is not checked here, so the loop carries on over all slaves.
-				ProgramData.CallbackIOProgress(progressCallback, (iCompleted * 100) / iTotal);
+				if (ProgramData.CallbackIOProgress(progressCallback, (iCompleted * 100) / iTotal) == false)
+				{
+					break;
+				}
 			}
 
 			ProgramData.CallbackIOProgress(progressCallback, 100);
@@ -187,8 +189,7 @@ namespace TelneVo.Data
 
 			foreach (var pair in registerValuePairList)
 			{
-                // Only exactly "Y" takes this path. The inner burst read reports to the same
-                // progressCallback, so progress can reach 100 and then drop back.
+                // Only exactly "Y" takes this path. The outer loop reports progress for each register.
                 if (pair.Register.FakeClear.CompareTo("Y") == 0)
                 {
 					//Create a new attribute collecton with ATTR key
@@ -198,7 +199,7 @@ namespace TelneVo.Data
 					//For the fake register, always mask with 0xFF
 					var masks_ = new int[] { (int)0xFF, pair.Value };
 					//Do a burst read of the fake register and the target register together
-					BurstReadRegisters(regs_, masks_, progressCallback);
+					BurstReadRegisters(regs_, masks_, null);
 					//Store the masked value into the target register
 					pair.Register.IntValue = regs_[1].IntValue;
                 }

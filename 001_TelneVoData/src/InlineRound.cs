@@ -24,14 +24,13 @@ namespace TelneVo.Data
 
 		override protected Object Action(CustomArgCallback callback, Object cbdata, params Object[] args)
         {
-			// With one argument the value is not translated, and Math.Round sends a midpoint to
-			// the even neighbour, so 2.5 gives 2.
+			args = args.Select(_arg => { return TranslateRecursive(_arg.ToString(), callback, cbdata); }).ToArray();
+
+			// With one argument a midpoint rounds away from zero as well, so 2.5 gives 3.
 			if (args.Length < 2)
             {
-				return Math.Round(args[0].ToString().ConvertSignedOrDouble());
+				return Math.Round(args[0].ToString().ConvertSignedOrDouble(), MidpointRounding.AwayFromZero);
             }
-
-			args = args.Select(_arg => { return TranslateRecursive(_arg.ToString(), callback, cbdata); }).ToArray();
 
 			double dbl = args[0].ToString().ConvertSignedOrDouble();
 			int decimals = int.Parse(args[1].ToString());

@@ -200,6 +200,8 @@ namespace TelneVo.Tests
         public void VRadioButtonBoxRebuildsOnceWhenItsTapResumes()
         {
             var box = add(new VRadioButtonBox());
+            // Set on the empty box, it holds for the buttons built later.
+            box.AutoCheck = false;
             box.AddItem("old");
             box.SelectedIndex = 0;
             int changed = 0;
@@ -218,6 +220,7 @@ namespace TelneVo.Tests
 
             Assert.Equal(new object[] { "x", "y" }, box.Items);
             Assert.Equal(-1, box.SelectedIndex);
+            Assert.All(box.Controls[0].Controls.Cast<RadioButton>(), _button => Assert.False(_button.AutoCheck));
         }
 
         private class ValueBar : TextBoxHTrackBar

@@ -14,7 +14,7 @@ namespace TelneVo.Tests
 {
     /// <summary>
     /// Jobs 1-8 of Run Script: RunScript2 in a shown form, driven through its own controls and
-    /// handlers (private ones by reflection). Paths that open a modal dialog are not driven.
+    /// handlers (private ones by reflection). Of the paths that open a modal dialog, only Save As is driven.
     /// </summary>
     [Collection("WinForms")]
     public class RunScriptTests : IDisposable
@@ -49,13 +49,12 @@ namespace TelneVo.Tests
         private TabControl tabs => member<TabControl>("m_TabControlRoot");
         private string text(StdIOBufferType type) => string.Concat(buffer.ElementsWithType(type).Select(i => i.Value));
 
-        private void handler(string name) => typeof(RunScript2).GetMethod(name, Private).Invoke(m_Ext, new object[] { m_Ext, EventArgs.Empty });
+        private static IEnumerable<Control> all(Control c) => c.Controls.Cast<Control>().SelectMany(i => new[] { i }.Concat(all(i)));
 
         /// <summary>Clicks the visible button with that text, as the user would.</summary>
-        private void click(string text)
+        private void click(string text, Control root = null)
         {
-            IEnumerable<Control> all(Control c) => c.Controls.Cast<Control>().SelectMany(i => new[] { i }.Concat(all(i)));
-            all(m_Ext).OfType<Button>().First(i => i.Text == text && i.Visible).PerformClick();
+            all(root ?? m_Ext).OfType<Button>().First(i => i.Text == text && i.Visible).PerformClick();
             Application.DoEvents();
         }
 
@@ -155,9 +154,17 @@ namespace TelneVo.Tests
             }
             Assert.Equal(new[] { "undefined_name", "y = 5", "6 * 7", "6 * 7", "y = 5", "undefined_name", "edit", "edit" }, seen);
 
+            // After Enter on a recalled line, Up starts again from the newest line.
+            key(Keys.Up);
+            key(Keys.Up);
+            key(Keys.Enter);
+            key(Keys.Up);
+            key(Keys.Up);
+            Assert.Equal("undefined_name", console.Code);
+
             click("Clear");
             Assert.Equal(0, buffer.CountElements(StdIOBufferType.OutAndErr));
-            Assert.Equal(3, buffer.CountElements(StdIOBufferType.In));
+            Assert.Equal(4, buffer.CountElements(StdIOBufferType.In));
         }
 
         [Fact]
@@ -188,6 +195,8 @@ namespace TelneVo.Tests
             var tabList = member<List<Library.GUI.TabPage>>("tabList");
             var names = member<List<string>>("scriptFileNameList");
             click("New Tab");
+            editor.Text = "second";
+            names[1] = "second.py";
             click("New Tab");
             Assert.Equal(2, tabs.SelectedIndex);
             Assert.Equal(4, tabs.TabCount);
@@ -197,9 +206,12 @@ namespace TelneVo.Tests
             click("Close Tab");
             Assert.Equal(new[] { 2, 2 }, new[] { tabList.Count, names.Count });
             Assert.Equal(tabList, tabs.TabPages.Cast<Library.GUI.TabPage>().Take(2));
+            // The editor and Save belong to the tab now shown.
+            Assert.Equal(("second", true), (editor.Text, saveEnabled));
             tabs.SelectedIndex = 1;
-            Assert.Equal("third", editor.Text);
+            Assert.Equal(("third", false), (editor.Text, saveEnabled));
             click("Close Tab");
+            Assert.Equal("second", editor.Text);
             click("Close Tab");
             Assert.Equal(2, tabs.TabCount);
         }
@@ -210,9 +222,25 @@ namespace TelneVo.Tests
             start();
             Assert.False(saveEnabled);
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".py");
-            member<List<string>>("scriptFileNameList")[0] = path;
+            editor.Text = "print('saved as')";
+            // Save As: the file dialog gets the path typed in and its Save button clicked.
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (_s, _e) =>
+                {
+                    var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(i => i != m_Form && i.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    all(dialog).OfType<ComboBox>().First(i => i.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                    click("Save", dialog);
+                };
+                timer.Start();
+                click("Save As");
+            }
+            Assert.Equal("print('saved as')", File.ReadAllText(path));
+            Assert.True(saveEnabled);
             editor.Text = "print('saved')";
-            handler("FileBox_SaveClick");
+            click("Save");
             Assert.Equal("print('saved')", File.ReadAllText(path));
             File.Delete(path);
         }
@@ -223,6 +251,7 @@ namespace TelneVo.Tests
             // FileBox lists ProgramData.BatchCmds when it loads.
             ProgramData.BatchCmds.Clear();
             ProgramData.BatchCmds.Add(new BatchCmd("List", "print('batch')"));
+            ProgramData.BatchCmds.Add(new BatchCmd("Other", "print('other')"));
             UserConfigs.ExecParams.EngMode = true;
             try
             {
@@ -233,8 +262,14 @@ namespace TelneVo.Tests
                 combo.SelectedIndex = 1;
                 Assert.Equal("print('batch')", editor.Text);
                 Assert.False(saveEnabled);
+                combo.SelectedIndex = 2;
                 combo.SelectedIndex = 0;
                 Assert.Equal("user text", editor.Text);
+                // An empty user script comes back empty.
+                editor.Text = "";
+                combo.SelectedIndex = 1;
+                combo.SelectedIndex = 0;
+                Assert.Equal("", editor.Text);
             }
             finally
             {

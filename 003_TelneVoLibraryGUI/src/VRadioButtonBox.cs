@@ -85,11 +85,12 @@ namespace TelneVo.Library.GUI
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public bool AutoCheck
         {
-            // With no buttons, this reports true.
-            get => RadioButtons.NotEmpty() ? RadioButtons.ElementAt(0).AutoCheck : true;
-            set { RadioButtons.ForEach(_radioButton => _radioButton.AutoCheck = value); }
+            // Kept in m_AutoCheck, so the buttons built later take it too.
+            get => m_AutoCheck;
+            set { m_AutoCheck = value; RadioButtons.ForEach(_radioButton => _radioButton.AutoCheck = value); }
         }
 
+        private bool m_AutoCheck = true;
         private List<object> m_Items = new List<object>();
         private Tap m_ItemUpdateTap = new Tap();
 

@@ -108,7 +108,7 @@ namespace TelneVo.Extensions.RunScript2
 				}
 
 				// Show text box
-				if (m_UserScriptCodeBackup.IsMeaningful())
+				if (m_UserScriptCodeBackup != null)
 				{
 					m_EditorTextBoxCode.Text = m_UserScriptCodeBackup;
 					// Cleared so that the next switch to a batch command stores the text current
@@ -126,9 +126,9 @@ namespace TelneVo.Extensions.RunScript2
 				this.m_FileBox.SaveButtonEnabled = false;
 
 				// Show batch command
-				m_UserScriptCodeBackup = m_EditorTextBoxCode.Text;
-				// The user text stays in m_UserScriptCodeBackup and comes back when a user script
-				// is selected again.
+				// Only the user's text is kept, so it comes back after any number of batch
+				// commands when a user script is selected again.
+				m_UserScriptCodeBackup = m_UserScriptCodeBackup ?? m_EditorTextBoxCode.Text;
 				m_EditorTextBoxCode.Text = this.m_FileBox.SelectedBatchCmd;
 
 				// If text box goes from user script to batch command, this is NOT valid as a loading of new script
@@ -226,16 +226,12 @@ namespace TelneVo.Extensions.RunScript2
 			//Remove tab from UI and data structure
 			int removeIndex = this.m_TabControlRoot.SelectedIndex;
 			TabPage removePage = this.m_TabControlRoot.TabPages[removeIndex];
-			// The lists are trimmed before the selection moves, so the Selected handler that fires
-			// on the index change reads lists that are already shifted.
-			tabList.RemoveAt(removeIndex);
-			scriptFileNameList.RemoveAt(removeIndex);
 
 			//Switch to Tab with lowest index
 			if(removeIndex == 0)
 			{
 				//Switch to next Tab
-				this.m_TabControlRoot.SelectedIndex = removeIndex;
+				this.m_TabControlRoot.SelectedIndex = removeIndex + 1;
 			}
 			else
 			{
@@ -243,8 +239,10 @@ namespace TelneVo.Extensions.RunScript2
 				this.m_TabControlRoot.SelectedIndex = removeIndex - 1;
 			}
 
-			// The page is removed only after a neighbour is selected. When the first tab closes,
-			// the former second tab slides into index 0 and matches tabList[0].
+			// The lists are trimmed and the page removed only after a neighbour is selected. When
+			// the first tab closes, the former second tab slides into index 0 and matches tabList[0].
+			tabList.RemoveAt(removeIndex);
+			scriptFileNameList.RemoveAt(removeIndex);
 			this.m_TabControlRoot.TabPages.Remove(removePage);
 			this.m_TabControlRoot.Refresh();
 		}
@@ -458,6 +456,7 @@ namespace TelneVo.Extensions.RunScript2
 				// The path is stored before writing, so it stays set for this tab even if the
 				// write fails.
 				scriptFileNameList[m_TabControlRoot.SelectedIndex] = f.FileName;
+				this.m_FileBox.SaveButtonEnabled = true;
 			}
 
 			saveToFile();
@@ -584,6 +583,8 @@ namespace TelneVo.Extensions.RunScript2
 				// The line goes into the In history before it runs, so lines that throw can still
 				// be recalled.
 				string inputCode = this.m_ConsoleInput.Code;
+				// A new line is being edited, so history starts again from the newest line.
+				this.m_ConsoleInputHistory = 0;
 
 				// Echo stdin
 				this.m_StdIOBuffer.In = new string[] { inputCode };

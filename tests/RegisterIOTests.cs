@@ -135,12 +135,12 @@ namespace TelneVo.Tests
 
         /// <summary>
         /// FAKECLEAR "Y" in a group that cannot burst: the register is read in a burst with the one
-        /// before it, and progress never goes down.
+        /// before it, or alone where its slave cannot burst, and progress never goes down.
         /// </summary>
-        [Theory, MemberData(nameof(Buses))]
-        public void FakeClear_ReadWithItsNeighbour(BusType bus)
+        [Theory, MemberData(nameof(BusesAndFlag))]
+        public void FakeClear_ReadWithItsNeighbour(BusType bus, bool burst)
         {
-            var s = slave(bus);
+            var s = slave(bus, burst);
             var neighbour = registers(s, new[] { 3 });
             var fake = registers(s, new[] { 4 }, ("FAKECLEAR", "Y"));
             var formatted = registers(s, new[] { 6 }, (bus + "_RDMSG", "$REG,$DATA"));

@@ -189,8 +189,9 @@ namespace TelneVo.Data
 
 			foreach (var pair in registerValuePairList)
 			{
-                // Only exactly "Y" takes this path. The outer loop reports progress for each register.
-                if (pair.Register.FakeClear.CompareTo("Y") == 0)
+                // Only exactly "Y" takes this path, and only where the bus can burst the register;
+                // otherwise it is read alone. The outer loop reports progress for each register.
+                if (pair.Register.FakeClear.CompareTo("Y") == 0 && TransferPhy(pair.Register).IsBurstReadSupported(new[] { pair.Register }))
                 {
 					//Create a new attribute collecton with ATTR key
 					var attrs_ = new AttrCollection("ATTR", pair.Register.Attrs);

@@ -24,6 +24,11 @@ namespace TelneVo.Data
 
 		override protected Object Action(CustomArgCallback callback, Object cbdata, params Object[] args)
         {
+			if (args.Length < 1)
+			{
+				throw Library.Exceptions.New<ArgumentOutOfRangeException>();
+			}
+
 			args = args.Select(_arg => { return TranslateRecursive(_arg.ToString(), callback, cbdata); }).ToArray();
 
 			// With one argument a midpoint rounds away from zero as well, so 2.5 gives 3.

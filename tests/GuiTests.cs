@@ -77,13 +77,13 @@ namespace TelneVo.Tests
         [Fact]
         public void ErrMsgBoxListsAnInnerExceptionInTheDetails()
         {
-            var ex = thrown(() => new ArgumentException("outer text", new FormatException("inner text")));
+            var ex = thrown(() => new ArgumentException("outer text", new FormatException("inner {text}")));
             var box = capture(() => ErrMsgBox.Show(m_Form, ex, "Caption"));
 
             Assert.Equal("Argument Invalid", box.Message);
             Assert.StartsWith("outer text", box.Description);
             var inner = box.ErrorDetails.Substring(box.ErrorDetails.IndexOf("INNER EXCEPTION"));
-            Assert.Contains("inner text", inner);
+            Assert.Contains("inner {text}", inner);
             Assert.Contains("System.FormatException", inner);
         }
 
@@ -221,6 +221,10 @@ namespace TelneVo.Tests
             Assert.Equal(new object[] { "x", "y" }, box.Items);
             Assert.Equal(-1, box.SelectedIndex);
             Assert.All(box.Controls[0].Controls.Cast<RadioButton>(), _button => Assert.False(_button.AutoCheck));
+            // Without AutoCheck the box itself unchecks the button selected before.
+            box.SelectedIndex = 0;
+            box.SelectedIndex = 1;
+            Assert.Equal("y", box.SelectedItem);
         }
 
         private class ValueBar : TextBoxHTrackBar

@@ -20,8 +20,9 @@ namespace TelneVo.Library.GUI
         private static void appendErrDetails(this StringBuilder errDetailBuilder) => errDetailBuilder.appendErrDetails("");
         /// <summary>
         /// Pads the label to 20 characters, left-aligned, so the values line up in one column.
+        /// Without args the text is taken as it is, so braces in a message stay.
         /// </summary>
-        private static void appendErrDetailsItem(this StringBuilder errDetailBuilder, string item, string format, params object[] args) => errDetailBuilder.appendErrDetails("{0,-20}{1}", item, string.Format(format, args));
+        private static void appendErrDetailsItem(this StringBuilder errDetailBuilder, string item, string format, params object[] args) => errDetailBuilder.appendErrDetails("{0,-20}{1}", item, MyString.Format(format, args));
         /// <summary>
         /// The exception must not be null. Message is not written here, so callers add it
         /// themselves where they want it.

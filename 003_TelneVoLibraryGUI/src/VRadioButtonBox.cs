@@ -59,8 +59,9 @@ namespace TelneVo.Library.GUI
                 }
                 else
                 {
-                    // Only the target is set here. Unchecking the previously checked button is
-                    // left to radio-button behaviour.
+                    // The other buttons are unchecked here too, since without AutoCheck the
+                    // radio buttons leave the previous one checked.
+                    RadioButtons.Where((_radioButton, _index) => _index != value).ForEach(_radioButton => _radioButton.Checked = false);
                     RadioButtons.ElementAt(value).Checked = true;
                 }
             }

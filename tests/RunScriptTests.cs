@@ -270,6 +270,17 @@ namespace TelneVo.Tests
                 combo.SelectedIndex = 1;
                 combo.SelectedIndex = 0;
                 Assert.Equal("", editor.Text);
+                // Each editor tab keeps its own user text.
+                editor.Text = "first tab";
+                combo.SelectedIndex = 1;
+                click("New Tab");
+                editor.Text = "second tab";
+                combo.SelectedIndex = 0;
+                Assert.Equal("second tab", editor.Text);
+                tabs.SelectedIndex = 0;
+                combo.SelectedIndex = 1;
+                combo.SelectedIndex = 0;
+                Assert.Equal("first tab", editor.Text);
             }
             finally
             {

@@ -91,7 +91,7 @@ namespace TelneVo.Extensions.RunScript2
             this.m_ButtonCloseTab.AutoSize = true;
             this.m_ButtonCloseTab.Dock = System.Windows.Forms.DockStyle.Fill;
             this.m_ButtonCloseTab.Location = new System.Drawing.Point(540, 3);
-            this.m_ButtonCloseTab.Name = "m_ButtonOpen";
+            this.m_ButtonCloseTab.Name = "m_ButtonCloseTab";
             this.m_ButtonCloseTab.Size = new System.Drawing.Size(75, 26);
             this.m_ButtonCloseTab.TabIndex = 0;
             this.m_ButtonCloseTab.TabStop = false;

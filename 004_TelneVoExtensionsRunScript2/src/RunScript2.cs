@@ -34,7 +34,10 @@ namespace TelneVo.Extensions.RunScript2
 		/// asks.
 		/// </summary>
 		private byte[] m_UserScriptSourceHashCode;
-		private string m_UserScriptCodeBackup;
+		/// <summary>
+		/// The user's text of each editor tab that shows a batch command.
+		/// </summary>
+		private Dictionary<ColoredTextBox, string> m_UserScriptCodeBackup = new Dictionary<ColoredTextBox, string>();
 
 		private int m_ConsoleInputHistory;
 		private string m_ConsoleInputCodeBackup;
@@ -108,12 +111,12 @@ namespace TelneVo.Extensions.RunScript2
 				}
 
 				// Show text box
-				if (m_UserScriptCodeBackup != null)
+				if (m_UserScriptCodeBackup.TryGetValue(m_EditorTextBoxCode, out string userScriptCode))
 				{
-					m_EditorTextBoxCode.Text = m_UserScriptCodeBackup;
-					// Cleared so that the next switch to a batch command stores the text current
+					m_EditorTextBoxCode.Text = userScriptCode;
+					// Removed so that the next switch to a batch command stores the text current
 					// at that time.
-					m_UserScriptCodeBackup = null;
+					m_UserScriptCodeBackup.Remove(m_EditorTextBoxCode);
 
 					// If text box goes from batch command to user script, this is equivalent to loading a new script
 					// Subsequently triggering SelectedIndexChanged event (which recalc. hash code) is equivalent to loading an user script
@@ -126,9 +129,10 @@ namespace TelneVo.Extensions.RunScript2
 				this.m_FileBox.SaveButtonEnabled = false;
 
 				// Show batch command
-				// Only the user's text is kept, so it comes back after any number of batch
-				// commands when a user script is selected again.
-				m_UserScriptCodeBackup = m_UserScriptCodeBackup ?? m_EditorTextBoxCode.Text;
+				// Only the user's text is kept, one per editor tab, so it comes back after any number
+				// of batch commands when a user script is selected again in that tab.
+				if (!m_UserScriptCodeBackup.ContainsKey(m_EditorTextBoxCode))
+					m_UserScriptCodeBackup[m_EditorTextBoxCode] = m_EditorTextBoxCode.Text;
 				m_EditorTextBoxCode.Text = this.m_FileBox.SelectedBatchCmd;
 
 				// If text box goes from user script to batch command, this is NOT valid as a loading of new script
@@ -226,6 +230,7 @@ namespace TelneVo.Extensions.RunScript2
 			//Remove tab from UI and data structure
 			int removeIndex = this.m_TabControlRoot.SelectedIndex;
 			TabPage removePage = this.m_TabControlRoot.TabPages[removeIndex];
+			m_UserScriptCodeBackup.Remove(m_EditorTextBoxCode);
 
 			//Switch to Tab with lowest index
 			if(removeIndex == 0)
@@ -244,6 +249,7 @@ namespace TelneVo.Extensions.RunScript2
 			tabList.RemoveAt(removeIndex);
 			scriptFileNameList.RemoveAt(removeIndex);
 			this.m_TabControlRoot.TabPages.Remove(removePage);
+			removePage.Dispose();
 			this.m_TabControlRoot.Refresh();
 		}
 
@@ -457,6 +463,7 @@ namespace TelneVo.Extensions.RunScript2
 				// write fails.
 				scriptFileNameList[m_TabControlRoot.SelectedIndex] = f.FileName;
 				this.m_FileBox.SaveButtonEnabled = true;
+				tabList[m_TabControlRoot.SelectedIndex].Text = System.IO.Path.GetFileName(f.FileName);
 			}
 
 			saveToFile();

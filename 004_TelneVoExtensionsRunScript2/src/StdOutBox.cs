@@ -26,9 +26,22 @@ namespace TelneVo.Extensions.RunScript2
 			this.m_Buffer = buffer;
 			buffer.ElementAppended += this.append;
 			// A clear may leave other elements (e.g. clearing In), so the box is drawn again.
-			buffer.Cleared += (sender, e) => this.showBuffer();
+			buffer.Cleared += this.buffer_Cleared;
 			this.showBuffer();
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			// A closed editor tab no longer follows the shared buffer.
+			if (disposing && this.m_Buffer != null)
+			{
+				this.m_Buffer.ElementAppended -= this.append;
+				this.m_Buffer.Cleared -= this.buffer_Cleared;
+			}
+			base.Dispose(disposing);
+		}
+
+		private void buffer_Cleared(object sender, System.EventArgs e) => this.showBuffer();
 
 		private void showBuffer()
 		{
